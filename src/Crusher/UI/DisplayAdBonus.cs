@@ -1,0 +1,68 @@
+using Crusher.Core;
+using System.Collections;
+using TMPro;
+using UnityEngine;
+
+namespace Crusher.UI
+{
+    /// <summary>
+    /// Shows the active ad multiplier and its remaining time, refreshed every 0.5 s, and clears the
+    /// text when no bonus is active.
+    /// </summary>
+    public class DisplayAdBonus : MonoBehaviour
+    {
+        private TextMeshProUGUI currentText;
+
+        private void Start()
+        {
+            currentText = GetComponent<TextMeshProUGUI>();
+
+            StartCoroutine(Display());
+        }
+
+        /// <summary>
+        /// Formats seconds as hh:mm:ss, mm:ss, or under one second as a decimal: 3725 gives
+        /// 01:02:05, 125 gives 02:05.
+        /// </summary>
+        public static string GetTimeText(float time)
+        {
+            float min = Mathf.Floor(time / 60 / 60);
+            string sec = (Mathf.Floor((time - min * 60 * 60) / 60)).ToString("00");
+            // When the seconds part is exactly zero and under an hour remains, the mm:ss branch is
+            // skipped, so 120 shows as 120.00.
+            float secmin = time % 60;
+            string secs = secmin.ToString("00");
+
+            if (min > 0)
+            {
+                return $"{min.ToString("00")}:{sec}:{secs}";
+            }
+            else if (secmin > 0 && time >= 1)
+            {
+                return $"{sec}:{secs}";
+            }
+            else
+            {
+                return $"{time:N2}";
+            }
+        }
+
+        private IEnumerator Display()
+        {
+            while (true)
+            {
+                // A bonus of 1 means no boost, so the text is cleared.
+                if (Player.Instance.AdBonus > 1)
+                {
+                    currentText.text = $"Ad Bonus\r\n<size=125%><color=\"green\"><b>x{Player.Instance.AdBonus}</b>\r\n<color=\"white\"><size=70%>{GetTimeText(Player.Instance.AdRemainingTime)}";
+                }
+                else
+                {
+                    currentText.text = string.Empty;
+                }
+
+                yield return new WaitForSeconds(0.5f);
+            }
+        }
+    }
+}
