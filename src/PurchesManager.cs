@@ -93,8 +93,8 @@ public class PurchesManager : IStoreListener
 
     public void RequestPurchase(string productID, Action<bool> callback = null, bool debug = false)
     {
-        if (debug) Core.Player.Instance?.StartCoroutine(DebugRoutine());
-        else Core.Player.Instance?.StartCoroutine(BuyCoroutine(productID));
+        if (debug) Crusher.Core.Player.Instance?.StartCoroutine(DebugRoutine());
+        else Crusher.Core.Player.Instance?.StartCoroutine(BuyCoroutine(productID));
 
         _ProductID = productID;
         _PurchaseCallback = callback;

@@ -39,7 +39,7 @@ public class RefineBox : MonoBehaviour
             if (hit.collider != null)
             {
                 GameObject touchedObject = hit.transform.gameObject;
-                if (touchedObject == this)
+                if (touchedObject == gameObject)
                 {
                    CollectChest();
                 }

@@ -39,6 +39,11 @@ public class RefinesController : MonoBehaviour
         var chests = Player.Instance.PlayerChests;
         var items = Player.Instance.PlayerItems;
 
+        foreach (var cell in availableCells)
+        {
+            cell.RemoveItem();
+        }
+
         // Chests fill the first cells. The loop stops after the last chest, or earlier when the
         // cells run out.
         if (chests.Count > 0)
@@ -102,6 +107,7 @@ public class RefinesController : MonoBehaviour
     private void HandleForge()
     {
         forgeCanvas.gameObject.SetActive(true);
+        forgeCanvas.SuccessItem = null;
         // This query is lazy, so it is evaluated again each time it is used below.
         var indigriends = forgeCells.Where(c => c.GetItem() != null).Select(ic => ic.GetItem().CurrentItem);
         // A recipe matches when it has the same number of requirements as the ingredients and each

@@ -48,10 +48,10 @@ public class WheelTurboUpgradeLimit : MonoBehaviour
     {
         while (true)
         {
-            if(Core.Player.Instance != null)
+            if(Crusher.Core.Player.Instance != null)
             {
-                upgradeButton.SetActive(Core.Player.Instance.TurboAvailable);
-                requirementDescription.SetActive(!Core.Player.Instance.TurboAvailable);
+                upgradeButton.SetActive(Crusher.Core.Player.Instance.TurboAvailable);
+                requirementDescription.SetActive(!Crusher.Core.Player.Instance.TurboAvailable);
             }
             yield return new WaitForSeconds(0.25f);
         }

@@ -34,6 +34,7 @@ namespace Crusher
             // The reward handler grants the bonus. The other handlers only log, apart from Closed,
             // which reloads.
             rewardBasedVideo.OnAdRewarded += HandleRewardBasedVideoRewarded;
+            rewardBasedVideo.OnAdLeavingApplication += HandleOnAdLeavingApplication;
 
             RequestAds();
         }
@@ -67,9 +68,6 @@ namespace Crusher
             RequestAds();
         }
 
-        /// <summary>
-        /// This handler is never subscribed in Start.
-        /// </summary>
         public void HandleOnAdLeavingApplication(object sender, EventArgs args)
         {
             MonoBehaviour.print("HandleAdLeavingApplication event received");

@@ -50,6 +50,7 @@ namespace Crusher
             trophiesLogic = new ThrophiesLogic(Player.Instance.AllRecipes);
             possibleRefines = new List<Item>();
             StartCoroutine(CheckPlayerStats());
+            StartCoroutine(DropBox());
             StartGeneration();
         }
 

@@ -1,4 +1,5 @@
 using Crusher.Core;
+using Crusher.UI;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;

@@ -7,8 +7,8 @@ using UnityEngine.UI;
 namespace Crusher
 {
     /// <summary>
-    /// Hold-to-press: holding drains a 10 s budget and lowers the press; releasing raises it three
-    /// times faster and refills at PressRegen per second.
+    /// Hold-to-press: holding drains a PressTime budget and lowers the press at PressSpeed; releasing
+    /// raises it three times faster and refills at PressRegen per second.
     /// </summary>
     public class PressController : MonoBehaviour
     {
@@ -33,7 +33,7 @@ namespace Crusher
 
         void Update()
         {
-            float pressMovementSpeed = speed * Time.deltaTime;
+            float pressMovementSpeed = speed * Player.Instance.Generator.PressSpeed * Time.deltaTime;
             if (pressHold)
             {
                 EnableParticles();
@@ -69,12 +69,12 @@ namespace Crusher
                 }
                 // Example: PressRegen 0.5 refills an empty press in 20 s.
                 pressTime = pressTime + Time.deltaTime * Player.Instance.Generator.PressRegen;
-                if (pressTime > pressTotalTime)
+                if (pressTime > Player.Instance.Generator.PressTime)
                 {
-                    pressTime = pressTotalTime;
+                    pressTime = Player.Instance.Generator.PressTime;
                 }
             }
-            pressProgress.value = pressTime / pressTotalTime;
+            pressProgress.value = pressTime / Player.Instance.Generator.PressTime;
         }
 
         public void onPress()

@@ -24,8 +24,8 @@ namespace Crusher.Core
         public Trophies trophies;
         public int allChestCount;
 
-        public List<Item> PlayerItems { get; set; }
-        public List<Chest> PlayerChests { get; set; }
+        public List<Item> PlayerItems { get; set; } = new List<Item>();
+        public List<Chest> PlayerChests { get; set; } = new List<Chest>();
 
         public int chestNumber;
 
@@ -131,6 +131,7 @@ namespace Crusher.Core
             // The handle is kept so a resume can tell whether an idle payout is still pending.
             idleCoroutine = StartCoroutine(ShowIdleIncome());
             StartCoroutine(ProgressTime());
+            StartCoroutine(ChestsCountdown());
         }
 
         /// <summary>
@@ -160,8 +161,8 @@ namespace Crusher.Core
 
                 GameGrind.Journal.SetValue("The Collector", AllAvailableOres.IndexOf(LastUnlockedOre) + 1, true, false);
 
-                // All-Master is granted only when every achievement is completed.
-                if (GameGrind.Journal.achievementMaster.TrueForAll((a) => a.completed && a.title != "All-Master"))
+                // All-Master is granted once every other achievement is completed.
+                if (GameGrind.Journal.achievementMaster.TrueForAll((a) => a.completed || a.title == "All-Master"))
                 {
                     GameGrind.Journal.SetValue("All-Master", 1, true, true);
                 }
@@ -338,9 +339,9 @@ namespace Crusher.Core
 
         public void Collect(Ore ore)
         {
-            // Money is ore value times the production multiplier, then times turbo, rotation and
-            // teeth.
-            float money = ore.oreValue * ProductionLine.ProductionValue;
+            // Money is ore value times the production multiplier and the ad bonus, then times
+            // turbo, rotation and teeth.
+            float money = ore.oreValue * ProductionLine.ProductionValue * AdBonus;
 
             if (TurboActive)
             {

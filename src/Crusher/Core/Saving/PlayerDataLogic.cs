@@ -55,8 +55,6 @@ namespace Crusher.Core.Saving
             if (savedData == null)
                 return 0f;
             var player = Player.Instance;
-            // Only basic values, generator, line and wheel are restored here. Refines and chests
-            // are written on save but not read back on this path.
             return MapGameSaveDataToPlayerState(savedData, player);
         }
 
@@ -315,9 +313,7 @@ namespace Crusher.Core.Saving
                 var item = player.AllAvailableItems.FirstOrDefault(r => r.name == chest.itemName);
                 if (chest.alreadyOpened)
                 {
-                    // TimeSpan.Seconds is only the 0 to 59 seconds component, not the total. Two
-                    // hours offline, for example, counts as 0.
-                    if (timeSpan.Seconds >= chest.timeToOpen)
+                    if (timeSpan.TotalSeconds >= chest.timeToOpen)
                     {
                         // PlayerItems must be non-null before this runs, for example set by
                         // LoadRefines.
@@ -330,7 +326,7 @@ namespace Crusher.Core.Saving
                         c.item = item;
                         c.oreName = chest.oreName;
                         c.chestNumber = chest.chestNumber;
-                        c.timeToOpen = chest.timeToOpen - timeSpan.Seconds;
+                        c.timeToOpen = chest.timeToOpen - (int)timeSpan.TotalSeconds;
                         player.PlayerChests.Add(c);
                     }
                 }
@@ -353,6 +349,8 @@ namespace Crusher.Core.Saving
             LoadGenerator(gameData, player);
             LoadProductionLine(gameData, player);
             LoadWheel(gameData, player);
+            LoadRefines(gameData, player);
+            LoadChests(gameData, player, timeSpan);
             return (float)timeSpan.TotalSeconds;
         }
 

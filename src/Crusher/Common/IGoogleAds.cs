@@ -1,0 +1,9 @@
+using GoogleMobileAds.Api;
+
+namespace Crusher.Common
+{
+    public interface IGoogleAds
+    {
+        RewardBasedVideoAd RewardedAd { get; }
+    }
+}

@@ -1,0 +1,88 @@
+// Stand-in for Google Mobile Ads (GoogleMobileAds.Api, rewarded video): LoadAd makes an ad loaded;
+// Show raises opening, rewarded and closed in that order.
+using System;
+using System.Collections.Generic;
+
+namespace GoogleMobileAds.Api
+{
+    public static class MobileAds
+    {
+        public static void Initialize(string appId)
+        {
+            UnityEngine.Debug.Log("MobileAds initialized");
+        }
+    }
+
+    public class AdRequest
+    {
+        public List<string> TestDevices { get; } = new List<string>();
+
+        public class Builder
+        {
+            private readonly AdRequest _Request = new AdRequest();
+
+            public Builder AddTestDevice(string deviceId)
+            {
+                _Request.TestDevices.Add(deviceId);
+                return this;
+            }
+
+            public AdRequest Build() => _Request;
+        }
+    }
+
+    public class AdFailedToLoadEventArgs : EventArgs
+    {
+        public string Message { get; set; }
+    }
+
+    public class Reward : EventArgs
+    {
+        public string Type { get; set; } = "bonus";
+        public double Amount { get; set; } = 1;
+    }
+
+    public class RewardBasedVideoAd
+    {
+        private static RewardBasedVideoAd _Instance;
+
+        public static RewardBasedVideoAd Instance => _Instance ?? (_Instance = new RewardBasedVideoAd());
+
+        public event EventHandler<EventArgs> OnAdLoaded;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+        public event EventHandler<EventArgs> OnAdOpening;
+        public event EventHandler<Reward> OnAdRewarded;
+        public event EventHandler<EventArgs> OnAdClosed;
+        public event EventHandler<EventArgs> OnAdLeavingApplication;
+
+        private bool _Loaded;
+
+        /// <summary>
+        /// For the host: a new scene gets a new ad object with no subscribers.
+        /// </summary>
+        public static void Reset()
+        {
+            _Instance = null;
+        }
+
+        public void LoadAd(AdRequest request, string adUnitId)
+        {
+            _Loaded = true;
+            OnAdLoaded?.Invoke(this, EventArgs.Empty);
+        }
+
+        public bool IsLoaded() => _Loaded;
+
+        public void Show()
+        {
+            if (!_Loaded)
+            {
+                return;
+            }
+            _Loaded = false;
+            OnAdOpening?.Invoke(this, EventArgs.Empty);
+            OnAdRewarded?.Invoke(this, new Reward());
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}
