@@ -291,7 +291,13 @@ namespace Example
             var slot = Engine.Prefab("OreSlot");
             slot.AddComponent<Image>();
             slot.AddComponent<Button>();
-            Fill(slot.AddComponent<OreSlotSetUp>());
+            var setUp = slot.AddComponent<OreSlotSetUp>();
+            Fill(setUp);
+            setUp.selected.transform.SetParent(setUp.activeLayout.transform, false);
+            setUp.newText.transform.SetParent(setUp.activeLayout.transform, false);
+            setUp.progressBar.transform.SetParent(setUp.inactiveLayout.transform, false);
+            setUp.requiredTonnes.transform.SetParent(setUp.inactiveLayout.transform, false);
+            setUp.padlockImage.transform.SetParent(setUp.inactiveLayout.transform, false);
 
             var panel = Obj("OresPanel", null, null, false);
             Obj("OreList", panel.transform).AddComponent<OreSlot>().oreSlotPrefab = slot;
@@ -330,6 +336,7 @@ namespace Example
             Set(wheelSlot, "currentButton", slot.AddComponent<Button>());
             wheelSlot.wheel = Data.Wheels[0];
             Fill(wheelSlot);
+            wheelSlot.specialCondition.gameObject.SetActive(false);
 
             var panel = Obj("WheelsPanel", null, null, false);
             var slots = Obj("WheelList", panel.transform).AddComponent<WheelSlots>();
