@@ -204,6 +204,16 @@ namespace Example
             {
                 line += $" value={slider.value.ToString("0.###", CultureInfo.InvariantCulture)}";
             }
+            var particles = o.GetComponent<ParticleSystem>();
+            if (particles != null)
+            {
+                line += particles.emitting ? " particles=on" : " particles=off";
+            }
+            var audio = o.GetComponent<AudioSource>();
+            if (audio != null)
+            {
+                line += $" clip={audio.clip?.name} volume={audio.volume:0.##} playing={audio.isPlaying}";
+            }
             output.WriteLine(line);
             for (int i = 0; i < o.transform.childCount; i++)
             {

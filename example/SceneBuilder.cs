@@ -41,7 +41,7 @@ namespace Example
 
         void BuildScene()
         {
-            var camera = Obj("Main Camera");
+            var camera = Obj("MainCamera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
             camera.AddComponent<AudioSource>();
@@ -282,7 +282,7 @@ namespace Example
         Transform Limited<T>(string name, Transform parent) where T : MonoBehaviour
         {
             var limit = Obj(name, parent).AddComponent<T>();
-            Set(limit, "requirementDescription", Obj(name.Replace("Limit", "Requirement"), limit.transform));
+            Set(limit, "requirementDescription", Obj(name.Replace("Limit", "Requirement"), limit.transform, null, false));
             return limit.transform;
         }
 

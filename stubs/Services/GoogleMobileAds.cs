@@ -49,11 +49,13 @@ namespace GoogleMobileAds.Api
         public static RewardBasedVideoAd Instance => _Instance ?? (_Instance = new RewardBasedVideoAd());
 
         public event EventHandler<EventArgs> OnAdLoaded;
+#pragma warning disable CS0067 // the stand-in never fails to load, and no one clicks its ads
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdOpening;
         public event EventHandler<Reward> OnAdRewarded;
         public event EventHandler<EventArgs> OnAdClosed;
         public event EventHandler<EventArgs> OnAdLeavingApplication;
+#pragma warning restore CS0067
 
         private bool _Loaded;
 

@@ -1,5 +1,5 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing). The store answers unpaid: a purchase fails on a
-// later frame. Only a test's own call to UnityPurchasing.ApproveNextPurchaseInTest may approve one.
+// Stand-in for Unity IAP (UnityEngine.Purchasing). The store answers unpaid: a purchase fails a
+// second later. Only a test's own call to UnityPurchasing.ApproveNextPurchaseInTest may approve one.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -177,7 +177,7 @@ namespace UnityEngine.Purchasing
         {
             public IEnumerator Answer(IStoreListener listener, Product product)
             {
-                yield return null;
+                yield return new WaitForSeconds(1f);
                 bool approved = _ApproveNext;
                 _ApproveNext = false;
                 if (approved)
