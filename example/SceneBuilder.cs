@@ -179,7 +179,7 @@ namespace Example
             line.collectorTooth = collector;
             line.startPosition = Obj("LineStart", lineObject.transform, new Vector3(-4, -4, 0));
             line.endPosition = Obj("LineEnd", lineObject.transform, new Vector3(4, -4, 0));
-            line.generatePosition = Obj("LineGenerate", lineObject.transform, new Vector3(-4, -4, 0));
+            line.generatePosition = Obj("LineGenerate", lineObject.transform, new Vector3(4, -4, 0));
         }
 
         void BuildPress()

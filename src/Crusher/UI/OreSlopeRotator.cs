@@ -21,7 +21,7 @@ namespace Crusher.UI
             }
             else if (transform.localRotation.eulerAngles.z > 180f + 12.5f)
             {
-                if(transform.localRotation.eulerAngles.z < 360f)
+                if(transform.localRotation.eulerAngles.z < 360f - 25f)
                 {
                     direction = 1f;
                 }
