@@ -63,21 +63,6 @@ namespace UnityEngine.EventSystems
         void OnDrop(PointerEventData eventData);
     }
 
-    public interface IBeginDragHandler : IEventSystemHandler
-    {
-        void OnBeginDrag(PointerEventData eventData);
-    }
-
-    public interface IDragHandler : IEventSystemHandler
-    {
-        void OnDrag(PointerEventData eventData);
-    }
-
-    public interface IEndDragHandler : IEventSystemHandler
-    {
-        void OnEndDrag(PointerEventData eventData);
-    }
-
     public class PointerEventData
     {
         /// <summary>The object being dragged.</summary>
