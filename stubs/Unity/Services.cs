@@ -129,8 +129,6 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue) => Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-
         public static void SetInt(string key, int value)
         {
             Values[key] = value;
@@ -140,12 +138,6 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             Values[key] = value ?? "";
-            Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
             Save();
         }
 
