@@ -25,6 +25,7 @@ namespace Tests
 
         protected GameTest()
         {
+            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
             Environment.SetEnvironmentVariable("CRUSHER_PLAYERPREFS", PrefsPath);
             UnityEngine.Random.InitState(7);
             Start();
