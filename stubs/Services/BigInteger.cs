@@ -1,8 +1,6 @@
 // Stand-in for the global BigInteger class the game links: the calls the game makes, handed on to
 // System.Numerics.BigInteger.
-using System;
-
-public class BigInteger : IComparable<BigInteger>
+public class BigInteger
 {
     private readonly System.Numerics.BigInteger _value;
 
@@ -22,9 +20,7 @@ public class BigInteger : IComparable<BigInteger>
     }
 
     public static implicit operator BigInteger(int value) => new BigInteger(value);
-    public static implicit operator BigInteger(long value) => new BigInteger((System.Numerics.BigInteger)value);
     public static explicit operator BigInteger(float value) => new BigInteger(new System.Numerics.BigInteger(value));
-    public static explicit operator BigInteger(double value) => new BigInteger(new System.Numerics.BigInteger(value));
 
     public static BigInteger operator +(BigInteger a, BigInteger b) => new BigInteger(a._value + b._value);
     public static BigInteger operator -(BigInteger a, BigInteger b) => new BigInteger(a._value - b._value);
@@ -34,8 +30,6 @@ public class BigInteger : IComparable<BigInteger>
     public static bool operator >(BigInteger a, BigInteger b) => a._value > b._value;
     public static bool operator <=(BigInteger a, BigInteger b) => a._value <= b._value;
     public static bool operator >=(BigInteger a, BigInteger b) => a._value >= b._value;
-
-    public int CompareTo(BigInteger other) => _value.CompareTo(other._value);
 
     public override bool Equals(object obj) => obj is BigInteger other && _value == other._value;
 
