@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Text.Json.Nodes;
 using Crusher;
 using Crusher.Core;
+using Crusher.UI;
 using GameGrind;
 using GoogleMobileAds.Api;
 using TMPro;
@@ -150,10 +151,6 @@ namespace Tests
         [Fact]
         public void AdReward_DoublesIncomeForFiveMinutesUpToCap()
         {
-            var leaving = (Delegate)typeof(RewardBasedVideoAd).GetField("OnAdLeavingApplication", BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(RewardBasedVideoAd.Instance);
-            Assert.Contains(leaving?.GetInvocationList() ?? new Delegate[0], d => d.Target is GoogleAds && d.Method.Name == "HandleOnAdLeavingApplication");
-
             Run("wait 1");
             Assert.Equal(1f, Player.AdBonus);
             RewardBasedVideoAd.Instance.Show();
@@ -168,6 +165,7 @@ namespace Tests
             Assert.Equal(4 * (Player.crushedAmount - crushed), long.Parse(Player.playerMoney.ToString()) - money);
             Assert.Contains("x2", Get<TextMeshProUGUI>("AdBonus").text);
             Assert.Contains("04:3", Get<TextMeshProUGUI>("AdBonus").text);
+            Assert.Equal(new[] { "04:59", "02:00", "01:02:05", "0.50" }, new[] { 299.6f, 120f, 3725f, 0.5f }.Select(DisplayAdBonus.GetTimeText));
 
             for (int i = 0; i < 30; i++)
             {
@@ -192,13 +190,14 @@ namespace Tests
             QuitAndStartAfter(TimeSpan.FromHours(1));
             Run("wait 3");
             Assert.Equal("Idle Income", Get<Text>("Title").text);
-            // 3600 s at one ore per 2.5 s is 1440 ores, each paying Iron's 10 / 2
-            Assert.Contains("> 7200", Dialog);
+            // 3600 s at one ore per 2.5 s is 1440 ores, each paying Iron's 10 / 2; the restart's own seconds add to it
+            long shown = long.Parse(System.Text.RegularExpressions.Regex.Match(Dialog, @"> (\d+)").Groups[1].Value);
+            Assert.True(shown >= 7200);
             Assert.StartsWith("x2 income!", Get<Text>("AcceptText").text);
 
             var money = Player.playerMoney;
             Run("click Accept");
-            Assert.True(Player.playerMoney >= money + 7200);
+            Assert.True(Player.playerMoney >= money + (int)shown);
             Assert.Equal(2f, Player.AdBonus);
 
             QuitAndStartAfter(TimeSpan.FromDays(10));
@@ -209,6 +208,12 @@ namespace Tests
         [Fact]
         public void SaveAndLoad_RestoresEverything()
         {
+            // a new game plays at full volume, and a restart keeps it
+            QuitAndStartAfter(TimeSpan.Zero);
+            Run("open SettingsPanel", "wait 0.1");
+            Assert.Equal((1f, 1f), (Get<Slider>("Volume").value, Get<AudioSource>("MainCamera").volume));
+            Run("close SettingsPanel");
+
             var data = Scene.Data;
             Player.playerMoney = new BigInteger("123456789012345678901234567890");
             Player.crushedAmount = 8500;

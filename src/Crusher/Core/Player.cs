@@ -94,7 +94,7 @@ namespace Crusher.Core
         private float idleTime;
 
         private Ore _CurrentOre;
-        private float _volume;
+        private float _volume = 1f;
 
         public BigInteger playerMoney = new BigInteger(0);
 

@@ -21,23 +21,21 @@ namespace Crusher.UI
         }
 
         /// <summary>
-        /// Formats seconds as hh:mm:ss, mm:ss, or under one second as a decimal: 3725 gives
+        /// Formats whole seconds as hh:mm:ss, mm:ss, or under one second as a decimal: 3725 gives
         /// 01:02:05, 125 gives 02:05.
         /// </summary>
         public static string GetTimeText(float time)
         {
             float min = Mathf.Floor(time / 60 / 60);
             string sec = (Mathf.Floor((time - min * 60 * 60) / 60)).ToString("00");
-            // When the seconds part is exactly zero and under an hour remains, the mm:ss branch is
-            // skipped, so 120 shows as 120.00.
-            float secmin = time % 60;
+            float secmin = Mathf.Floor(time % 60);
             string secs = secmin.ToString("00");
 
             if (min > 0)
             {
                 return $"{min.ToString("00")}:{sec}:{secs}";
             }
-            else if (secmin > 0 && time >= 1)
+            else if (time >= 1)
             {
                 return $"{sec}:{secs}";
             }
