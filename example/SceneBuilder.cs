@@ -466,10 +466,6 @@ namespace Example
                     field.SetValue(component, child);
                     continue;
                 }
-                if (type == typeof(Button))
-                {
-                    child.AddComponent<Image>();
-                }
                 field.SetValue(component, child.AddComponent(type));
             }
         }

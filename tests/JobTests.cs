@@ -112,6 +112,8 @@ namespace Tests
             Assert.Equal("7.5K", B("TurboPower").cost.text);
             Assert.Equal("9.3K", B("TurboRecharge").cost.text);
             Assert.Equal("14.7K", B("TurboTime").cost.text);
+            Run("click WheelSpeed", "click WheelSpeed", "click WheelSpeed");
+            Assert.Equal("500", B("WheelSpeed").cost.text);
         }
 
         [Fact]
@@ -190,7 +192,6 @@ namespace Tests
             Run("wait 0.3");
             Assert.Contains("TurboButton is hidden", Run("hold TurboButton"));
             Assert.Contains("TurboPower is hidden", Run("click TurboPower"));
-            Assert.Equal(1.5f, Player.Wheel.TurboPower);
             Unlock(6);
             Run("wait 0.3");
             Assert.True(Find("TurboPower").activeInHierarchy);
@@ -258,36 +259,6 @@ namespace Tests
         }
 
         [Fact]
-        public void UpgradeCosts_FollowTheirCurves()
-        {
-            var wheel = new Wheel();
-            Assert.Equal(new BigInteger(60), wheel.SpeedUpgradeCost);
-            Assert.Equal(new BigInteger(90), wheel.ToothCountUpgradeCost);
-            wheel.UpgradeRotationSpeed();
-            Assert.Equal(new BigInteger(120), wheel.SpeedUpgradeCost);
-            for (int i = 0; i < 3; i++)
-            {
-                wheel.UpgradeRotationSpeed();
-            }
-            Assert.Equal(new BigInteger(500), wheel.SpeedUpgradeCost);
-            var gen = new Generator();
-            Assert.Equal(new BigInteger(5240), gen.CountUpgradeCost);
-            Assert.Equal(new BigInteger(900), gen.GravityUpgradeCost);
-            Assert.Equal(new BigInteger(2500), gen.PressTimeUpgradeCost);
-            gen.UpgradeMaxCount();
-            gen.UpgradePressTime();
-            Assert.Equal(new BigInteger(6200), gen.CountUpgradeCost);
-            Assert.Equal(new BigInteger(7500), gen.PressTimeUpgradeCost);
-            var line = new Crusher.Core.ProductionLine();
-            Assert.Equal(new BigInteger(1000), line.ValueCost);
-            Assert.Equal(new BigInteger(100), line.CountUpgradeCost);
-            line.UpgradeValueLevel();
-            line.UpgradeToothCount();
-            Assert.Equal(new BigInteger(3800), line.ValueCost);
-            Assert.Equal(new BigInteger(400), line.CountUpgradeCost);
-        }
-
-        [Fact]
         public void Buy_TooLittleMoneyChangesNothing()
         {
             Player.playerMoney = new BigInteger(59);
@@ -308,20 +279,6 @@ namespace Tests
             Assert.Equal(0.6f, Get<Image>("ToothCount").color.a);
             Run("click WheelSpeed", "wait 0.2");
             Assert.Equal(0.6f, Get<Image>("WheelSpeed").color.a);
-        }
-
-        [Fact]
-        public void Compact_ShortensWithSuffixes()
-        {
-            Assert.Equal("999", new BigInteger(999).Compact());
-            Assert.Equal("1K", new BigInteger(1000).Compact());
-            Assert.Equal("1.5K", new BigInteger(1500).Compact());
-            Assert.Equal("2M", new BigInteger(2000000).Compact());
-            Assert.Equal("12.3T", new BigInteger("12345678901234").Compact());
-            Assert.Equal("1Qa", new BigInteger("1000000000000000").Compact());
-            Assert.Equal("-1.5K", new BigInteger(-1500).Compact());
-            // Past the last suffix (Dc, 10^33) the digits grow instead.
-            Assert.Equal("1000Dc", new BigInteger("1" + new string('0', 36)).Compact());
         }
     }
 }

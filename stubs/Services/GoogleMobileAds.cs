@@ -1,7 +1,6 @@
 // Stand-in for Google Mobile Ads (GoogleMobileAds.Api, rewarded video): LoadAd makes an ad loaded;
 // Show raises opening, rewarded and closed in that order.
 using System;
-using System.Collections.Generic;
 
 namespace GoogleMobileAds.Api
 {
@@ -15,15 +14,12 @@ namespace GoogleMobileAds.Api
 
     public class AdRequest
     {
-        public List<string> TestDevices { get; } = new List<string>();
-
         public class Builder
         {
             private readonly AdRequest _Request = new AdRequest();
 
             public Builder AddTestDevice(string deviceId)
             {
-                _Request.TestDevices.Add(deviceId);
                 return this;
             }
 
@@ -38,8 +34,6 @@ namespace GoogleMobileAds.Api
 
     public class Reward : EventArgs
     {
-        public string Type { get; set; } = "bonus";
-        public double Amount { get; set; } = 1;
     }
 
     public class RewardBasedVideoAd
@@ -48,7 +42,6 @@ namespace GoogleMobileAds.Api
 
         public static RewardBasedVideoAd Instance => _Instance ?? (_Instance = new RewardBasedVideoAd());
 
-        public event EventHandler<EventArgs> OnAdLoaded;
 #pragma warning disable CS0067 // the stand-in never fails to load, and no one clicks its ads
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdOpening;
@@ -70,7 +63,6 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request, string adUnitId)
         {
             _Loaded = true;
-            OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 
         public bool IsLoaded() => _Loaded;

@@ -7,10 +7,10 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, UserCancelled, PaymentDeclined, Unknown }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum ProductType { NonConsumable }
+    public enum PurchaseProcessingResult { Complete }
+    public enum PurchaseFailureReason { PaymentDeclined }
+    public enum InitializationFailureReason { }
 
     public interface IPurchasingModule { }
     public interface IStoreExtension { }
@@ -54,21 +54,16 @@ namespace UnityEngine.Purchasing
         public const string Name = "GooglePlay";
     }
 
-    public class IDs : IEnumerable<KeyValuePair<string, string>>
+    public class IDs : IEnumerable
     {
-        private readonly Dictionary<string, string> _StoreIds = new Dictionary<string, string>();
-
-        public void Add(string id, params string[] stores)
+        public void Add(string id, string store)
         {
-            foreach (var store in stores)
-            {
-                _StoreIds[store] = id;
-            }
         }
 
-        public IEnumerator<KeyValuePair<string, string>> GetEnumerator() => _StoreIds.GetEnumerator();
-
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            yield break;
+        }
     }
 
     public class ConfigurationBuilder
@@ -79,7 +74,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIds = null)
         {
-            Products.Add(new Product(id, type));
+            Products.Add(new Product(id));
             return this;
         }
     }
@@ -93,14 +88,12 @@ namespace UnityEngine.Purchasing
     public class Product
     {
         public string id { get; }
-        public ProductType type { get; }
         public bool hasReceipt => false;
         public ProductMetadata metadata { get; } = new ProductMetadata();
 
-        internal Product(string id, ProductType type)
+        internal Product(string id)
         {
             this.id = id;
-            this.type = type;
         }
     }
 

@@ -17,17 +17,7 @@ namespace UnityEngine
         public string name
         {
             get => this is Component c ? c.gameObject?.name : m_Name;
-            set
-            {
-                if (this is Component c)
-                {
-                    c.gameObject.name = value;
-                }
-                else
-                {
-                    m_Name = value;
-                }
-            }
+            set => m_Name = value;
         }
 
         public static bool operator ==(Object x, Object y)
@@ -42,8 +32,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object x, Object y) => !(x == y);
-
-        public static implicit operator bool(Object o) => !(o is null) && !o.m_Destroyed;
 
         public override bool Equals(object other)
         {
@@ -75,7 +63,7 @@ namespace UnityEngine
             (T)Instantiate((Object)original, position, rotation);
 
         /// <summary>Takes effect at the end of the frame.</summary>
-        public static void Destroy(Object obj) => Engine.Destroy(obj);
+        public static void Destroy(GameObject obj) => Engine.Destroy(obj);
 
         /// <summary>Components of type T on scene objects active in hierarchy, in scene order.</summary>
         public static T[] FindObjectsOfType<T>() where T : Object
@@ -106,11 +94,7 @@ namespace UnityEngine
         public GameObject gameObject => m_GameObject;
         public Transform transform => m_GameObject?.transform;
 
-        public string tag
-        {
-            get => m_GameObject.tag;
-            set => m_GameObject.tag = value;
-        }
+        public string tag => m_GameObject.tag;
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
@@ -275,13 +259,6 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
-            foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                if (require.m_Type != null && GetComponent(require.m_Type) == null)
-                {
-                    AddComponent(require.m_Type);
-                }
-            }
             if (componentType == typeof(Transform)) return transform;
             var component = (Component)Activator.CreateInstance(componentType, true);
             component.m_GameObject = this;
@@ -357,11 +334,7 @@ namespace UnityEngine
         }
 
         /// <summary>World rotation as angles in 0..360.</summary>
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
+        public Vector3 eulerAngles => rotation.eulerAngles;
 
         public Vector3 forward => rotation * Vector3.forward;
 
@@ -471,7 +444,7 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_Owner;
-        internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
+        internal IEnumerator m_Routine;
         internal bool m_Done;
         internal object m_Wait;
         internal long m_WaitFrame;
@@ -490,11 +463,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public class HeaderAttribute : Attribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
         }
     }
 
@@ -510,15 +480,11 @@ namespace UnityEngine
         public string menuName { get; set; }
     }
 
-    /// <summary>AddComponent adds the required component first when it is missing.</summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        internal readonly Type m_Type;
-
         public RequireComponent(Type requiredComponent)
         {
-            m_Type = requiredComponent;
         }
     }
 }

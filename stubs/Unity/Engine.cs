@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -20,10 +19,9 @@ namespace UnityEngine
         static readonly List<GameObject> s_Prefabs = new List<GameObject>();
         static readonly List<MonoBehaviour> s_PendingStarts = new List<MonoBehaviour>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        static readonly List<Object> s_PendingDestroys = new List<Object>();
+        static readonly List<GameObject> s_PendingDestroys = new List<GameObject>();
         static readonly Dictionary<(Type, string, int), (MethodInfo, bool)> s_Messages = new Dictionary<(Type, string, int), (MethodInfo, bool)>();
         static readonly Dictionary<Type, FieldInfo[]> s_SerializedFields = new Dictionary<Type, FieldInfo[]>();
-        static readonly Dictionary<Type, bool> s_SerializableTypes = new Dictionary<Type, bool>();
         static bool s_Building = true;
         static long s_Frame;
 
@@ -224,18 +222,10 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Only colliders are toggled here: a disabled one loses its contacts.</summary>
         internal static void EnabledChanged(Behaviour b)
         {
             if (b is Collider2D collider && !b.enabled) Physics2D.Forget(collider);
-            if (s_Building || !(b is MonoBehaviour mb) || !mb.m_GameObject.Live) return;
-            if (mb.enabled)
-            {
-                Wake(mb);
-            }
-            else
-            {
-                Disable(mb);
-            }
         }
 
         /// <summary>
@@ -352,7 +342,7 @@ namespace UnityEngine
                 return null;
             }
             var c = new Coroutine { m_Owner = mb };
-            c.m_Stack.Push(routine);
+            c.m_Routine = routine;
             (mb.m_Coroutines ??= new List<Coroutine>()).Add(c);
             s_Coroutines.Add(c);
             Step(c);
@@ -373,46 +363,35 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Runs the coroutine to its next yield; a yielded IEnumerator runs nested inside it.</summary>
+        /// <summary>Runs the coroutine to its next yield.</summary>
         static void Step(Coroutine c)
         {
             c.m_Wait = null;
-            while (!c.m_Done)
+            bool moved;
+            try
             {
-                var top = c.m_Stack.Peek();
-                bool moved;
-                try
-                {
-                    moved = top.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                    StopCoroutine(c);
-                    return;
-                }
-                if (c.m_Done) return;
-                if (!moved)
-                {
-                    c.m_Stack.Pop();
-                    if (c.m_Stack.Count == 0) StopCoroutine(c);
-                    continue;
-                }
-                if (top.Current is IEnumerator nested)
-                {
-                    c.m_Stack.Push(nested);
-                    continue;
-                }
-                c.m_Wait = top.Current;
-                c.m_WaitFrame = s_Frame;
-                c.m_ResumeTime = Time.s_Time + (top.Current is WaitForSeconds wait ? wait.m_Seconds : 0);
+                moved = c.m_Routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                StopCoroutine(c);
                 return;
             }
+            if (c.m_Done) return;
+            if (!moved)
+            {
+                StopCoroutine(c);
+                return;
+            }
+            c.m_Wait = c.m_Routine.Current;
+            c.m_WaitFrame = s_Frame;
+            c.m_ResumeTime = Time.s_Time + (c.m_Wait is WaitForSeconds wait ? wait.m_Seconds : 0);
         }
 
         /// <summary>
-        /// After Update: those waiting for a frame, for their time or for another coroutine (not
-        /// the ones that yielded during this frame). At the end of the frame: those waiting for it.
+        /// After Update: those waiting for a frame or for their time (not the ones that yielded
+        /// during this frame). At the end of the frame: those waiting for it.
         /// </summary>
         static void ResumeCoroutines(bool endOfFrame)
         {
@@ -422,7 +401,6 @@ namespace UnityEngine
                 bool due = endOfFrame || (c.m_WaitFrame < s_Frame && c.m_Wait switch
                 {
                     WaitForSeconds _ => Time.s_Time >= c.m_ResumeTime - 1e-6,
-                    Coroutine other => other.m_Done,
                     _ => true,
                 });
                 if (due)
@@ -434,33 +412,20 @@ namespace UnityEngine
 
         // ---- Destroy ----
 
-        internal static void Destroy(Object obj)
+        internal static void Destroy(GameObject obj)
         {
             if (obj is null || obj.m_Destroyed || s_PendingDestroys.Exists(x => ReferenceEquals(x, obj))) return;
             s_PendingDestroys.Add(obj);
         }
 
         /// <summary>OnDisable (if enabled) then OnDestroy (if awoken); then the object is gone and compares equal to null.</summary>
-        static void DestroyNow(Object obj)
+        static void DestroyNow(GameObject go)
         {
-            if (obj.m_Destroyed) return;
-            if (obj is Transform)
-            {
-                Debug.LogError("Destroying the transform component is not allowed.");
-                return;
-            }
-            var go = obj as GameObject;
+            if (go.m_Destroyed) return;
             var objects = new List<GameObject>();
-            if (go != null)
-            {
-                AddSubtree(go, objects);
-            }
+            AddSubtree(go, objects);
             var components = new List<Component>();
             objects.ForEach(o => components.AddRange(o.m_Components));
-            if (obj is Component component)
-            {
-                components.Add(component);
-            }
             foreach (var c in components)
             {
                 if (c is MonoBehaviour mb)
@@ -476,11 +441,7 @@ namespace UnityEngine
                     Send(mb, "OnDestroy");
                 }
             }
-            go?.transform.Detach();
-            if (obj is Component removed)
-            {
-                RemoveRef(removed.m_GameObject.m_Components, removed);
-            }
+            go.transform.Detach();
             objects.ForEach(o => o.m_Destroyed = true);
             foreach (var c in components)
             {
@@ -488,7 +449,6 @@ namespace UnityEngine
                 if (c is Collider2D collider) Physics2D.Forget(collider);
                 if (c is MonoBehaviour mb) StopAll(mb);
             }
-            obj.m_Destroyed = true;
         }
 
         // ---- Instantiate ----
@@ -509,7 +469,7 @@ namespace UnityEngine
             {
                 if (pair.Key is Component from && !(from is Transform))
                 {
-                    CopyFields(from, pair.Value, map, 0);
+                    CopyFields(from, pair.Value, map);
                 }
             }
             var t = clone.transform;
@@ -549,47 +509,31 @@ namespace UnityEngine
             return go;
         }
 
-        static void CopyFields(object from, object to, Dictionary<object, object> map, int depth)
+        static void CopyFields(object from, object to, Dictionary<object, object> map)
         {
             foreach (var field in SerializedFields(from.GetType()))
             {
-                field.SetValue(to, CopyValue(field.GetValue(from), map, depth));
+                field.SetValue(to, CopyValue(field.GetValue(from), map));
             }
         }
 
-        /// <summary>Values as is, engine objects re-pointed, lists and arrays copied, [Serializable] classes deep-copied.</summary>
-        static object CopyValue(object value, Dictionary<object, object> map, int depth)
+        /// <summary>Values as is, engine objects re-pointed, arrays copied.</summary>
+        static object CopyValue(object value, Dictionary<object, object> map)
         {
-            if (value == null || value is string || value.GetType().IsValueType) return value;
             if (value is Object obj) return map.TryGetValue(obj, out var mapped) ? mapped : obj;
-            var type = value.GetType();
             if (value is Array array)
             {
-                var copy = Array.CreateInstance(type.GetElementType(), array.Length);
+                var copy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
                 for (int i = 0; i < array.Length; i++)
                 {
-                    copy.SetValue(CopyValue(array.GetValue(i), map, depth), i);
+                    copy.SetValue(CopyValue(array.GetValue(i), map), i);
                 }
                 return copy;
             }
-            if (value is IList list && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-            {
-                var copy = (IList)Activator.CreateInstance(type);
-                foreach (var item in list)
-                {
-                    copy.Add(CopyValue(item, map, depth));
-                }
-                return copy;
-            }
-            if (depth >= 10) return null;
-            var instance = type.GetConstructor(Declared & ~BindingFlags.DeclaredOnly, Type.EmptyTypes) != null
-                ? Activator.CreateInstance(type, true)
-                : RuntimeHelpers.GetUninitializedObject(type);
-            CopyFields(value, instance, map, depth + 1);
-            return instance;
+            return value;
         }
 
-        /// <summary>Unity's rule: public or [SerializeField], not static/readonly/[NonSerialized], of a serializable type.</summary>
+        /// <summary>Public or [SerializeField], not static/readonly/[NonSerialized]: values, strings, engine objects and arrays of them.</summary>
         static FieldInfo[] SerializedFields(Type type)
         {
             if (s_SerializedFields.TryGetValue(type, out var fields)) return fields;
@@ -599,7 +543,7 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(Declared))
                 {
                     if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) &&
-                        (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializableType(f.FieldType))
+                        (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsCopied(f.FieldType))
                     {
                         list.Add(f);
                     }
@@ -608,22 +552,8 @@ namespace UnityEngine
             return s_SerializedFields[type] = list.ToArray();
         }
 
-        static bool IsSerializableType(Type t)
-        {
-            if (s_SerializableTypes.TryGetValue(t, out bool result)) return result;
-            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t))
-            {
-                result = true;
-            }
-            else if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
-            {
-                result = (!t.IsArray || t.GetArrayRank() == 1) && IsSerializableType(t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0]);
-            }
-            else
-            {
-                result = !t.IsAbstract && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false);
-            }
-            return s_SerializableTypes[t] = result;
-        }
+        static bool IsCopied(Type t) =>
+            t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) ||
+            (t.IsValueType && t.IsDefined(typeof(SerializableAttribute), false)) || (t.IsArray && IsCopied(t.GetElementType()));
     }
 }

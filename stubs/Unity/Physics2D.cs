@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         Dynamic = 0,
         Kinematic = 1,
-        Static = 2,
     }
 
     public sealed class Rigidbody2D : Component
@@ -26,7 +25,6 @@ namespace UnityEngine
 
         public bool isKinematic
         {
-            get => bodyType == RigidbodyType2D.Kinematic;
             set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic;
         }
 
@@ -68,11 +66,6 @@ namespace UnityEngine
         internal void Step(float dt)
         {
             var t = transform;
-            if (bodyType == RigidbodyType2D.Static)
-            {
-                ResetMotion();
-                return;
-            }
             if (m_HasMoveRotation)
             {
                 m_HasMoveRotation = false;
@@ -101,9 +94,6 @@ namespace UnityEngine
         [field: SerializeField]
         public bool isTrigger { get; set; }
 
-        [field: SerializeField]
-        public Vector2 offset { get; set; }
-
         internal abstract Physics2D.Box WorldBox();
 
         internal Rigidbody2D AttachedBody()
@@ -128,7 +118,7 @@ namespace UnityEngine
             Vector3 scale = t.lossyScale;
             Quaternion r = t.rotation;
             return new Physics2D.Box(
-                t.TransformPoint(offset),
+                t.position,
                 r * Vector3.right,
                 r * Vector3.up,
                 Math.Abs(size.x * scale.x) / 2,
@@ -146,7 +136,6 @@ namespace UnityEngine
         /// <summary>The other side's collider.</summary>
         public Collider2D collider { get; }
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
     }
 
     public struct RaycastHit2D
@@ -161,8 +150,6 @@ namespace UnityEngine
         /// <summary>Null when nothing was hit.</summary>
         public Collider2D collider => m_Collider;
         public Transform transform => m_Collider != null ? m_Collider.transform : null;
-
-        public static implicit operator bool(RaycastHit2D hit) => hit.m_Collider != null;
     }
 
     public static class Physics2D

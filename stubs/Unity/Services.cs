@@ -149,7 +149,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Public fields of [Serializable] classes; after reading, missing nested objects, lists and strings are empty, not null.</summary>
+    /// <summary>Public fields of [Serializable] classes.</summary>
     public static class JsonUtility
     {
         static readonly JsonSerializerOptions s_Options = CreateOptions();
@@ -174,51 +174,7 @@ namespace UnityEngine
 
         public static string ToJson(object obj) => obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), s_Options);
 
-        public static T FromJson<T>(string json)
-        {
-            var value = JsonSerializer.Deserialize<T>(json, s_Options);
-            Fill(value, 0);
-            return value;
-        }
-
-        static bool Nested(Type t) => t.IsClass && t != typeof(string) && t.IsDefined(typeof(SerializableAttribute), false);
-
-        static void Fill(object obj, int depth)
-        {
-            if (obj == null || depth > 10) return;
-            foreach (var field in obj.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-            {
-                var type = field.FieldType;
-                var value = field.GetValue(obj);
-                if (value == null)
-                {
-                    if (type == typeof(string))
-                    {
-                        field.SetValue(obj, "");
-                    }
-                    else if (type.IsArray)
-                    {
-                        field.SetValue(obj, Array.CreateInstance(type.GetElementType(), 0));
-                    }
-                    else if ((typeof(IList).IsAssignableFrom(type) || Nested(type)) && type.GetConstructor(Type.EmptyTypes) != null)
-                    {
-                        field.SetValue(obj, Activator.CreateInstance(type));
-                    }
-                    value = field.GetValue(obj);
-                }
-                if (value is IList list)
-                {
-                    foreach (var item in list)
-                    {
-                        if (item != null && Nested(item.GetType())) Fill(item, depth + 1);
-                    }
-                }
-                else if (value != null && Nested(type))
-                {
-                    Fill(value, depth + 1);
-                }
-            }
-        }
+        public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, s_Options);
     }
 
     public static class Resources
@@ -246,10 +202,6 @@ namespace UnityEngine
     public enum TouchPhase
     {
         Began,
-        Moved,
-        Stationary,
-        Ended,
-        Canceled,
     }
 
     public struct Touch
@@ -258,24 +210,15 @@ namespace UnityEngine
         public Vector2 position { get; set; }
     }
 
-    /// <summary>Touch and mouse state set by the host for one frame.</summary>
+    /// <summary>Touch state set by the host for one frame; the host has no mouse.</summary>
     public static class Input
     {
         static readonly List<Touch> s_Touches = new List<Touch>();
-        static bool s_MouseDown;
-        static Vector3 s_MousePosition;
 
         public static int touchCount => s_Touches.Count;
         public static Touch GetTouch(int index) => s_Touches[index];
-        public static bool GetMouseButtonDown(int button) => button == 0 && s_MouseDown;
-        public static Vector3 mousePosition => s_MousePosition;
-
-        /// <summary>A left click at that screen position, seen during the next frame.</summary>
-        public static void SetMouseDown(Vector3 screenPosition)
-        {
-            s_MouseDown = true;
-            s_MousePosition = screenPosition;
-        }
+        public static bool GetMouseButtonDown(int button) => false;
+        public static Vector3 mousePosition => default;
 
         /// <summary>A touch seen during the next frame.</summary>
         public static void SetTouch(Vector2 position, TouchPhase phase)
@@ -286,7 +229,6 @@ namespace UnityEngine
         internal static void Clear()
         {
             s_Touches.Clear();
-            s_MouseDown = false;
         }
     }
 
@@ -415,7 +357,6 @@ namespace UnityEngine
 
             public bool enabled
             {
-                get => m_System.m_EmissionEnabled;
                 set => m_System.m_EmissionEnabled = value;
             }
         }

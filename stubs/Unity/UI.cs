@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
 {
@@ -34,7 +33,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => m_Calls.Add(call);
-        public void RemoveAllListeners() => m_Calls.Clear();
 
         public void Invoke(T0 arg0)
         {
@@ -48,15 +46,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-    public abstract class UIBehaviour : MonoBehaviour
-    {
-    }
-
-    public interface IEventSystemHandler
-    {
-    }
-
-    public interface IDropHandler : IEventSystemHandler
+    public interface IDropHandler
     {
         void OnDrop(PointerEventData eventData);
     }
@@ -70,7 +60,7 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
-    public abstract class Graphic : UIBehaviour
+    public abstract class Graphic : MonoBehaviour
     {
         [field: SerializeField]
         public Color color { get; set; } = Color.white;
@@ -88,7 +78,7 @@ namespace UnityEngine.UI
         public string text { get; set; } = "";
     }
 
-    public class Selectable : UIBehaviour
+    public class Selectable : MonoBehaviour
     {
         /// <summary>The Image on the same object.</summary>
         public Image image => GetComponent<Image>();
@@ -107,22 +97,12 @@ namespace UnityEngine.UI
     public class Slider : Selectable
     {
         [SerializeField]
-        float m_MinValue;
-        [SerializeField]
         float m_MaxValue = 1f;
         [SerializeField]
         float m_Value;
         public SliderEvent onValueChanged { get; } = new SliderEvent();
 
-        public float minValue
-        {
-            get => m_MinValue;
-            set
-            {
-                m_MinValue = value;
-                Set(m_Value);
-            }
-        }
+        public float minValue => 0f;
 
         public float maxValue
         {
@@ -143,7 +123,7 @@ namespace UnityEngine.UI
 
         void Set(float input)
         {
-            float clamped = Mathf.Clamp(input, m_MinValue, m_MaxValue);
+            float clamped = Mathf.Clamp(input, minValue, m_MaxValue);
             if (m_Value == clamped)
             {
                 return;

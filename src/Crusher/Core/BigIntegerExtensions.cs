@@ -10,13 +10,11 @@ namespace Crusher.Core
         public static string Compact(this BigInteger value)
         {
             string digits = value.ToString();
-            string sign = digits.StartsWith("-") ? "-" : "";
-            digits = digits.TrimStart('-');
 
             int group = (digits.Length - 1) / 3;
             if (group == 0)
             {
-                return sign + digits;
+                return digits;
             }
             if (group >= suffixes.Length)
             {
@@ -29,7 +27,7 @@ namespace Crusher.Core
             {
                 text += "." + digits[whole];
             }
-            return sign + text + suffixes[group];
+            return text + suffixes[group];
         }
     }
 }
