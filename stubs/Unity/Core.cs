@@ -228,11 +228,6 @@ namespace UnityEngine
             return default;
         }
 
-        internal Component GetComponent(Type type)
-        {
-            return m_Components.Find(type.IsInstanceOfType);
-        }
-
         /// <summary>Self first, then the parents; only objects active in hierarchy.</summary>
         public T GetComponentInParent<T>()
         {
