@@ -111,14 +111,13 @@ public class RefinesController : MonoBehaviour
         // This query is lazy, so it is evaluated again each time it is used below.
         var indigriends = forgeCells.Where(c => c.GetItem() != null).Select(ic => ic.GetItem().CurrentItem);
         // A recipe matches when it has the same number of requirements as the ingredients and each
-        // requirement is among them. Duplicates are not counted, so [A, A] would match ingredients
-        // [A, B].
+        // requirement is among them as many times as the recipe names it.
         var query = allRecipes.Where(rec => rec.requirements.Count() == indigriends.Count()).Where(rec =>
         {
             var allValid = true;
             foreach (var req in rec.requirements)
             {
-                if (!indigriends.Contains(req))
+                if (indigriends.Count(i => i == req) != rec.requirements.Count(r => r == req))
                 {
                     allValid = false;
                     break;

@@ -84,6 +84,8 @@ namespace Tests
             // The slope rocks between about 25 and -25 degrees.
             Assert.InRange(max, 24f, 26f);
             Assert.InRange(min, -26f, -24f);
+            // 8 s on, the line's teeth have looped back from the end marker (x = 4) to the start.
+            Assert.All(Named("CollectorTooth(Clone)"), t => Assert.InRange(t.transform.position.x, -4f, 4.1f));
         }
 
         [Fact]

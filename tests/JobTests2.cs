@@ -71,6 +71,15 @@ namespace Tests
             Assert.Equal("Coal", Player.CurrentOre.name);
             Assert.Equal("Copper", Player.LastUnlockedOre.name);
             Assert.Same(wheel, Player.Wheel);
+
+            // the mark goes out once the final ore is unlocked
+            Player.LastUnlockedOre = Ore(8);
+            Player.crushedAmount = 2000000;
+            Run("wait 1");
+            Assert.True(Find("Mark").activeSelf);
+            Player.LastUnlockedOre = Ore(9);
+            Run("wait 1");
+            Assert.False(Find("Mark").activeSelf);
         }
 
         [Fact]
@@ -263,6 +272,19 @@ namespace Tests
             Assert.InRange(Player.PlayerChests[0].timeToOpen, 3590, 3600);
             Assert.Equal((60, false), (Player.PlayerChests[1].timeToOpen, Player.PlayerChests[1].opened));
             Assert.Equal(3, Player.chestNumber);
+
+            // a save naming an ore or wheel that no longer exists loads the first ones and saves again
+            Run("quit");
+            var save = JsonNode.Parse(PlayerPrefs.GetString("IdleMineCrusherSave"));
+            save["currentOre"] = "Uranium";
+            save["unlockedOre"] = "Uranium";
+            save["selectedWheel"] = "Plastic Wheel";
+            PlayerPrefs.SetString("IdleMineCrusherSave", save.ToJsonString());
+            Start();
+            Player.playerMoney = new BigInteger(77);
+            Run("pause");
+            save = JsonNode.Parse(PlayerPrefs.GetString("IdleMineCrusherSave"));
+            Assert.Equal(("77", "Coal", "Coal", "Basic Wheel"), ((string)save["playerMoney"], (string)save["currentOre"], (string)save["unlockedOre"], (string)save["selectedWheel"]));
         }
 
         [Fact]

@@ -169,6 +169,16 @@ namespace Tests
             Forge("ItemDisplay(Clone)#1");
             Assert.True(Find("FailPanel").activeSelf);
             Assert.Equal(kept, Player.PlayerItems.Select(i => i.name));
+
+            // a recipe naming an item twice needs it twice
+            var recipe = ScriptableObject.CreateInstance<Recipe>();
+            recipe.requirements = new System.Collections.Generic.List<Item> { Item("Iron Gem"), Item("Iron Gem") };
+            recipe.result = Item("Iron Trophy");
+            Scene.Data.Recipes.Insert(0, recipe);
+            Run("wait 2.1", "close InventoryPanel", "open InventoryPanel");
+            Forge("ItemDisplay(Clone)#1", "ItemDisplay(Clone)#2");
+            Assert.True(Find("FailPanel").activeSelf);
+            Assert.Equal(kept, Player.PlayerItems.Select(i => i.name));
         }
 
         [Fact]

@@ -16,8 +16,15 @@ namespace Crusher
         {
             if(collision.gameObject.tag == "CollectZone")
             {
-                this.transform.SetParent(OreGenerator.Instance.Pool.transform);
-                this.gameObject.SetActive(false);
+                if (limited)
+                {
+                    OreGenerator.Instance.DestroyLimitedOre(this.gameObject);
+                }
+                else
+                {
+                    this.transform.SetParent(OreGenerator.Instance.Pool.transform);
+                    this.gameObject.SetActive(false);
+                }
             }
         }
 

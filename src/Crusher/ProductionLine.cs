@@ -38,10 +38,12 @@ namespace Crusher
                     // teleporting through it.
                     tooth.MovePosition(tooth.position + Vector2.right * toothSpeed * Time.deltaTime);
                     // A tooth that passes the end marker is put back at the start, so the row
-                    // loops forever with a fixed count.
+                    // loops forever with a fixed count. The queued move is replaced too, as the
+                    // last MovePosition before the physics step wins over the teleport.
                     if (tooth.transform.position.x >= endPosition.transform.position.x)
                     {
                         tooth.transform.position = startPosition.transform.position;
+                        tooth.MovePosition(startPosition.transform.position);
                     }
                 }
             }

@@ -293,7 +293,6 @@ namespace UnityEngine
             set
             {
                 m_LocalPosition = value;
-                Physics2D.Teleported(this, true);
             }
         }
 
@@ -303,7 +302,6 @@ namespace UnityEngine
             set
             {
                 m_LocalRotation = value.Normalized();
-                Physics2D.Teleported(this, false);
             }
         }
 

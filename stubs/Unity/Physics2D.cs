@@ -49,12 +49,6 @@ namespace UnityEngine
             m_MoveRotation = angle;
         }
 
-        internal void CancelMove(bool position)
-        {
-            m_HasMovePosition &= !position;
-            m_HasMoveRotation &= position;
-        }
-
         internal void ResetMotion()
         {
             velocity = Vector2.zero;
@@ -190,13 +184,6 @@ namespace UnityEngine
         internal static void Forget(Collider2D collider)
         {
             s_Contacts.RemoveWhere(p => ReferenceEquals(p.Item1, collider) || ReferenceEquals(p.Item2, collider));
-        }
-
-        /// <summary>A direct move of a body's transform cancels the move requested for the next step.</summary>
-        internal static void Teleported(Transform t, bool position)
-        {
-            var body = t.m_GameObject?.GetComponent<Rigidbody2D>();
-            body?.CancelMove(position);
         }
 
         static List<Collider2D> LiveColliders()

@@ -71,10 +71,10 @@ namespace Crusher.UI
 
         private void HandleAccept()
         {
-            // The action runs before the dialog is hidden, so an action that calls ShowDialog
-            // again is closed straight after.
-            AcceptAction();
+            // The dialog is hidden before the action runs, so an action that calls ShowDialog
+            // again keeps its new dialog shown.
             dialog.SetActive(false);
+            AcceptAction();
         }
 
         private void HandleCancel()

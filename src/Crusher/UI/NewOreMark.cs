@@ -27,8 +27,9 @@ namespace Crusher.UI
 
                 if (lastIndex == player.AllAvailableOres.Count - 1)
                 {
-                    // With the final ore unlocked there is nothing left to unlock, so the check
-                    // stops for good.
+                    // With the final ore unlocked there is nothing left to unlock, so the mark
+                    // goes out and the check stops for good.
+                    newOreMark.SetActive(false);
                     break;
                 }
 

@@ -230,16 +230,16 @@ namespace Crusher.Core.Saving
             {
                 player.playerMoney = new BigInteger(gameData.playerMoney);
                 player.crushedAmount = gameData.crushedAmount;
-                // When a saved name no longer exists, FirstOrDefault yields null and that field is
-                // left null.
-                player.CurrentOre = player.AllAvailableOres.FirstOrDefault(t => t.name == gameData.currentOre);
-                player.LastUnlockedOre = player.AllAvailableOres.FirstOrDefault(t => t.name == gameData.unlockedOre);
+                // When a saved name no longer exists, the ores set in Awake stay and the first wheel
+                // is taken.
+                player.CurrentOre = player.AllAvailableOres.FirstOrDefault(t => t.name == gameData.currentOre) ?? player.CurrentOre;
+                player.LastUnlockedOre = player.AllAvailableOres.FirstOrDefault(t => t.name == gameData.unlockedOre) ?? player.LastUnlockedOre;
                 player.selectedWheel = player.AllAvailableWheels.FirstOrDefault(w => w.name == gameData.selectedWheel);
                 if (player.selectedWheel == null)
                 {
                     // Premium wheels are checked only when the name is not found among the regular
                     // wheels.
-                    player.selectedWheel = player.AllPremiumWheels.FirstOrDefault(w => w.name == gameData.selectedWheel);
+                    player.selectedWheel = player.AllPremiumWheels.FirstOrDefault(w => w.name == gameData.selectedWheel) ?? player.AllAvailableWheels[0];
                 }
                 player.AdRemainingTime = gameData.adRemainingTime;
                 player.AdBonus = gameData.adBonus;
