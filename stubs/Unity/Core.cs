@@ -290,19 +290,13 @@ namespace UnityEngine
         public Vector3 localPosition
         {
             get => m_LocalPosition;
-            set
-            {
-                m_LocalPosition = value;
-            }
+            set => m_LocalPosition = value;
         }
 
         public Quaternion localRotation
         {
             get => m_LocalRotation;
-            set
-            {
-                m_LocalRotation = value.Normalized();
-            }
+            set => m_LocalRotation = value.Normalized();
         }
 
         public Vector3 localScale
