@@ -145,8 +145,6 @@ namespace Crusher
                         ore.transform.localRotation = random;
                         ore.transform.position = randomPos;
                         ore.SetActive(true);
-                        Rigidbody2D ore_rb = ore.GetComponent<Rigidbody2D>();
-                        float startingGravity = ore_rb.gravityScale;
 
                         OreBreak oreBreak = ore.GetComponent<OreBreak>();
                         if (oreBreak != null)

@@ -82,7 +82,6 @@ namespace Crusher
         /// </summary>
         IEnumerator Display()
         {
-            bool r = true;
             while (true)
             {
                 Player player = Player.Instance;
@@ -106,14 +105,14 @@ namespace Crusher
                         inactiveLayout.SetActive(unlockPercent < 1);
                     }
 
-                    if (activeLayout?.activeInHierarchy == r)
+                    if (activeLayout?.activeInHierarchy == true)
                     {
                         // The "new" tag shows on unlocked ores beyond the last unlocked one.
                         newText?.gameObject?.SetActive(unlockPercent >= 1 && player.AllAvailableOres.IndexOf(currentOre) > player.AllAvailableOres.IndexOf(player.LastUnlockedOre));
                         Ore playerCurrentOre = player.CurrentOre;
                         selected?.gameObject?.SetActive(currentOre.name == playerCurrentOre.name);
                     }
-                    if (inactiveLayout?.activeInHierarchy == r &&
+                    if (inactiveLayout?.activeInHierarchy == true &&
                         progressBar != null && requiredTonnes != null)
                     {
                         progressBar.value = (float)unlockPercent;

@@ -159,7 +159,7 @@ namespace Crusher
 
                 } else
                 {
-                    bool unlocked = currentIndex <= oreIndex ? true : false;
+                    bool unlocked = currentIndex <= oreIndex;
                     padlock.gameObject.SetActive(!unlocked);
                     wheelImage.gameObject.SetActive(unlocked);
                     RequiredLabel.gameObject.SetActive(true);

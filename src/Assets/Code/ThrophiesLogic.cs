@@ -21,11 +21,9 @@ namespace Assets.Code
         public List<Item> GenerateDroppableItems()
         {
             player = Crusher.Core.Player.Instance;
-            var possibleToCollect = new List<Item>();
-            possibleToCollect = GeneratePossibleItems(player.trophies);
+            var possibleToCollect = GeneratePossibleItems(player.trophies);
 
-            var usedItems = new List<Item>();
-            usedItems = AlreadyUsedItems();
+            var usedItems = AlreadyUsedItems();
 
             // Each used entry removes only one matching entry, so an ingredient needed twice still
             // drops after one use.

@@ -26,18 +26,18 @@ namespace Crusher.UI
         /// </summary>
         public static string GetTimeText(float time)
         {
-            float min = Mathf.Floor(time / 60 / 60);
-            string sec = (Mathf.Floor((time - min * 60 * 60) / 60)).ToString("00");
-            float secmin = Mathf.Floor(time % 60);
-            string secs = secmin.ToString("00");
+            float hours = Mathf.Floor(time / 60 / 60);
+            string minutes = Mathf.Floor((time - hours * 60 * 60) / 60).ToString("00");
+            float seconds = Mathf.Floor(time % 60);
+            string secs = seconds.ToString("00");
 
-            if (min > 0)
+            if (hours > 0)
             {
-                return $"{min.ToString("00")}:{sec}:{secs}";
+                return $"{hours.ToString("00")}:{minutes}:{secs}";
             }
             else if (time >= 1)
             {
-                return $"{sec}:{secs}";
+                return $"{minutes}:{secs}";
             }
             else
             {

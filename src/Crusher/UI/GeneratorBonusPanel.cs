@@ -60,7 +60,7 @@ namespace Crusher.UI
             var button = generatorSpeed.GetComponent<UI.UpgradeButton>();
             // Speed is treated as seconds per ore and shown as ores per minute: a Speed of 2
             // displays 30 /min. A Speed of 0 gives an infinite result.
-            button.descriptionPro.text = $"{((60f / (Player.Instance.Generator.Speed))).ToString("0.##")}<size=70%> /min";
+            button.descriptionPro.text = $"{(60f / Player.Instance.Generator.Speed).ToString("0.##")}<size=70%> /min";
             button.cost.text = $"{Player.Instance.Generator.SpeedUpgradeCost.Compact()}";
             button.UpgradeCost = Player.Instance.Generator.SpeedUpgradeCost;
         }
@@ -77,7 +77,7 @@ namespace Crusher.UI
         {
             var button = generatorGravity.GetComponent<UI.UpgradeButton>();
             // Gravity is a multiple of 9.81 m/s2, so a value of 2 displays as 19.62.
-            button.descriptionPro.text = $"{((Player.Instance.Generator.Gravity) * (9.81f)).ToString("0.##")}\n<size=70%> m/s2";
+            button.descriptionPro.text = $"{(Player.Instance.Generator.Gravity * 9.81f).ToString("0.##")}\n<size=70%> m/s2";
             button.cost.text = $"{Player.Instance.Generator.GravityUpgradeCost.Compact()}";
             button.UpgradeCost = Player.Instance.Generator.GravityUpgradeCost;
         }

@@ -76,17 +76,16 @@ namespace Crusher.UI
         {
             while (true)
             {
-                var imgButton = imageButton;
                 var player = Player.Instance;
 
-                if (imgButton != null && player != null)
+                if (imageButton != null && player != null)
                 {
-                    var c = imgButton.color;
+                    var c = imageButton.color;
 
                     // Full alpha when money covers the cost, 0.6 otherwise; only alpha changes,
                     // the tint is kept.
-                    c.a = (UpgradeCost <= player.playerMoney ? (1f) : (0.6f));
-                    imgButton.color = c;
+                    c.a = UpgradeCost <= player.playerMoney ? 1f : 0.6f;
+                    imageButton.color = c;
                 }
 
                 yield return new WaitForSeconds(0.1f);

@@ -60,7 +60,7 @@ namespace Crusher.UI
             var button = wheelSpeedUpgradeButton.GetComponent<UI.UpgradeButton>();
             // Shown speed is RotationSpeed scaled by 0.2; for example a RotationSpeed of 30
             // displays as 6 rev/min.
-            button.descriptionPro.text = $"{((Player.Instance.Wheel.RotationSpeed) * 0.2).ToString("0.##")}\n<size=70%> rev/min";
+            button.descriptionPro.text = $"{(Player.Instance.Wheel.RotationSpeed * 0.2).ToString("0.##")}\n<size=70%> rev/min";
             button.cost.text = $"{Player.Instance.Wheel.SpeedUpgradeCost.Compact()}";
             button.UpgradeCost = Player.Instance.Wheel.SpeedUpgradeCost;
         }

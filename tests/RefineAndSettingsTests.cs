@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class JobTests3 : GameTest
+    public class RefineAndSettingsTests : GameTest
     {
         GameObject Await(string name, float seconds)
         {

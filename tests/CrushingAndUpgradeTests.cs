@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class JobTests : GameTest
+    public class CrushingAndUpgradeTests : GameTest
     {
         UpgradeButton B(string name) => Get<UpgradeButton>(name);
 

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class JobTests2 : GameTest
+    public class ProgressAndStoreTests : GameTest
     {
         static Achievement A(string title) => Journal.achievementMaster.First(a => a.title == title);
 
